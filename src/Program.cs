@@ -13,11 +13,11 @@ namespace _EnIDe_coder
 
             try
             {
-                Bitmap Pic = (Bitmap)Image.FromFile(@".\encoded.bmp");
+                Bitmap Pic = (Bitmap)Image.FromFile("encoded.bmp");
 
                 try
                 {
-                    StreamWriter Evil2 = new StreamWriter(@".\decoded.txt");
+                    StreamWriter Evil2 = new StreamWriter("decoded.txt");
 
                     string currentcolors = "";
                     string string2 = "";
@@ -119,7 +119,7 @@ namespace _EnIDe_coder
             try
             {
                 //Set text to encode + create bitmap
-                FileInfo TEXT = new FileInfo(@".\text.txt");
+                FileInfo TEXT = new FileInfo("text.txt");
 
                 int length = 5 * (int)TEXT.Length;
                 int n = 1;//base for pixels per side of bitmap
@@ -135,7 +135,7 @@ namespace _EnIDe_coder
 
                 Bitmap CodePic = new Bitmap(n*15, n*10);
 
-                StreamReader strmrd = new StreamReader(@".\text.txt");
+                StreamReader strmrd = new StreamReader("text.txt");
 
                 int prevnum = 0;
                 int num;
@@ -160,7 +160,7 @@ namespace _EnIDe_coder
 
                 } while (!strmrd.EndOfStream);
 
-                CodePic.Save(@".\encoded.bmp");
+                CodePic.Save("encoded.bmp");
 
 
                 strmrd.Close();
