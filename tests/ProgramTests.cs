@@ -8,18 +8,23 @@ namespace _EnIDe_coder.Tests
 {
     // Runs the built Program.exe as a user does: in a pseudo-terminal (Mono's Console.ReadKey needs
     // one), in a new folder, with the given keys typed into its menu.
-    public class ProgramTests
+    public class ProgramTests : IDisposable
     {
         const string Text = "Hello, world!\nThe quick brown fox jumps over the lazy dog.\nzyxa ba\n";
 
-        static string NewFolder()
+        readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        public ProgramTests()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
-            return folder;
         }
 
-        static string Run(string folder, string keys)
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        string Run(string keys)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Program.exe");
             var info = new ProcessStartInfo("script", "-qec \"mono '" + exe + "'\" /dev/null")
@@ -47,10 +52,9 @@ namespace _EnIDe_coder.Tests
         [Fact]
         public void EncodeWritesOneSquareOfRingsPerCharacter()
         {
-            string folder = NewFolder();
             File.WriteAllText(Path.Combine(folder, "text.txt"), Text);
 
-            string output = Run(folder, "EaX");
+            string output = Run("EaX");
 
             Assert.Contains(Text.Length + " characters", output);
             // 'H' is 72: digits 0, 7 and 2 on the outer ring, the middle ring and the centre.
@@ -65,10 +69,9 @@ namespace _EnIDe_coder.Tests
         [Fact]
         public void DecodeGivesBackTheEncodedText()
         {
-            string folder = NewFolder();
             File.WriteAllText(Path.Combine(folder, "text.txt"), Text);
 
-            string output = Run(folder, "EaDaX");
+            string output = Run("EaDaX");
 
             Assert.Equal(Text, File.ReadAllText(Path.Combine(folder, "decoded.txt")));
             Assert.Contains(Text.Replace("\n", "\r\n"), output);
@@ -77,7 +80,7 @@ namespace _EnIDe_coder.Tests
         [Fact]
         public void MissingFilesAreReportedAndTheMenuGoesOn()
         {
-            string output = Run(NewFolder(), "EDX");
+            string output = Run("EDX");
 
             Assert.Contains("Text to encode not found", output);
             Assert.Contains("Image to decode not found", output);
