@@ -17,7 +17,10 @@ namespace _EnIDe_coder
 
                 try
                 {
-                    StreamWriter Evil2 = new StreamWriter("decoded.txt");
+                    // Latin-1 writes each decoded code 0..255 back as the byte it came from, and the
+                    // console gets those bytes as they are.
+                    StreamWriter Evil2 = new StreamWriter("decoded.txt", false, System.Text.Encoding.GetEncoding("iso-8859-1"));
+                    Console.OutputEncoding = Evil2.Encoding;
 
                     string currentcolors = "";
                     string string2 = "";
@@ -45,9 +48,9 @@ namespace _EnIDe_coder
                             }
 
                             // Reverses transmogrify by adding the previous character's code back,
-                            // modulo 128. For example, 'b' (98) after 'c' (99) was stored as 127;
-                            // 127 + 99 = 226, minus 128 gives 98 again.
-                            int numtoASCII = (int.Parse(currentcolors) + prevnum) > 127 ? (int.Parse(currentcolors) + prevnum - 128) : (int.Parse(currentcolors) + prevnum);
+                            // modulo 256. For example, 'b' (98) after 'c' (99) was stored as 255;
+                            // 255 + 99 = 354, minus 256 gives 98 again.
+                            int numtoASCII = (int.Parse(currentcolors) + prevnum) > 255 ? (int.Parse(currentcolors) + prevnum - 256) : (int.Parse(currentcolors) + prevnum);
                             char y = Convert.ToChar(numtoASCII);
                             Evil2.Write(y);//put char after it's decoded from RBG
                             string2 += y.ToString();
@@ -135,7 +138,8 @@ namespace _EnIDe_coder
 
                 Bitmap CodePic = new Bitmap(n*15, n*10);
 
-                StreamReader strmrd = new StreamReader("text.txt");
+                // Latin-1 reads each byte of the file as one code 0..255, whatever the text's encoding.
+                StreamReader strmrd = new StreamReader("text.txt", System.Text.Encoding.GetEncoding("iso-8859-1"));
 
                 int prevnum = 0;
                 int num;
@@ -144,7 +148,7 @@ namespace _EnIDe_coder
                 {
                     ushort ascii = (ushort)strmrd.Read();
                     num = transmogrify(Convert.ToInt32((char)ascii), prevnum);
-                        // transmogrify returns 0..127, so three digits are always enough, one for
+                        // transmogrify returns 0..255, so three digits are always enough, one for
                         // each ring.
                         string threeDigitString = padToThree(num.ToString());//Only being done because this function only goes to three digits
                         Color outercircle = numToColor(threeDigitString[0]);
@@ -177,8 +181,8 @@ namespace _EnIDe_coder
             }
         }
         /// <summary>
-        /// Stores the difference from the previous character's code, wrapped into 0..127. For
-        /// example, 'c' (99) after 'a' (97) gives 2, and 'a' after 'c' gives 126. The first
+        /// Stores the difference from the previous character's code, wrapped into 0..255. For
+        /// example, 'c' (99) after 'a' (97) gives 2, and 'a' after 'c' gives 254. The first
         /// character is measured against 0.
         /// </summary>
         static int transmogrify(int num, int prevnum)
@@ -186,7 +190,7 @@ namespace _EnIDe_coder
             int output;
             if ((num - prevnum) < 0)
             {
-                output = 128 + (num - prevnum);
+                output = 256 + (num - prevnum);
             }
             else
             {

@@ -33,6 +33,7 @@ namespace _EnIDe_coder.Tests
                 UseShellExecute = false,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
+                StandardOutputEncoding = System.Text.Encoding.UTF8,
             };
             info.EnvironmentVariables["TERM"] = "xterm";
             using (Process child = Process.Start(info))
@@ -69,12 +70,14 @@ namespace _EnIDe_coder.Tests
         [Fact]
         public void DecodeGivesBackTheEncodedText()
         {
-            File.WriteAllText(Path.Combine(folder, "text.txt"), Text);
+            // Characters above code 127 as well, written as UTF-8.
+            string text = Text + "Grüße, café, 10 € – “done”\n";
+            File.WriteAllText(Path.Combine(folder, "text.txt"), text);
 
             string output = Run("EaDaX");
 
-            Assert.Equal(Text, File.ReadAllText(Path.Combine(folder, "decoded.txt")));
-            Assert.Contains(Text.Replace("\n", "\r\n"), output);
+            Assert.Equal(text, File.ReadAllText(Path.Combine(folder, "decoded.txt")));
+            Assert.Contains(text.Replace("\n", "\r\n"), output);
         }
 
         [Fact]
