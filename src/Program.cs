@@ -144,7 +144,7 @@ namespace _EnIDe_coder
                 int prevnum = 0;
                 int num;
                 int i = 0;
-                do
+                while (!strmrd.EndOfStream)
                 {
                     ushort ascii = (ushort)strmrd.Read();
                     num = transmogrify(Convert.ToInt32((char)ascii), prevnum);
@@ -162,7 +162,7 @@ namespace _EnIDe_coder
 
                     i++;
 
-                } while (!strmrd.EndOfStream);
+                }
 
                 CodePic.Save("encoded.bmp");
 

@@ -65,6 +65,9 @@ namespace _EnIDe_coder.Tests
                 Assert.Equal(Color.Navy.ToArgb(), picture.GetPixel(1, 1).ToArgb());
                 Assert.Equal(Color.Cyan.ToArgb(), picture.GetPixel(2, 2).ToArgb());
             }
+
+            File.WriteAllText(Path.Combine(folder, "text.txt"), "");
+            Assert.Contains("\n0 characters", Run("EaX"));
         }
 
         [Fact]
