@@ -14,12 +14,13 @@ namespace _EnIDe_coder
             try
             {
                 Bitmap Pic = (Bitmap)Image.FromFile("encoded.bmp");
+                StreamWriter Evil2 = null;
 
                 try
                 {
                     // Latin-1 writes each decoded code 0..255 back as the byte it came from, and the
                     // console gets those bytes as they are.
-                    StreamWriter Evil2 = new StreamWriter("decoded.txt", false, System.Text.Encoding.GetEncoding("iso-8859-1"));
+                    Evil2 = new StreamWriter("decoded.txt", false, System.Text.Encoding.GetEncoding("iso-8859-1"));
                     Console.OutputEncoding = Evil2.Encoding;
 
                     string currentcolors = "";
@@ -70,9 +71,18 @@ namespace _EnIDe_coder
                     Evil2.Dispose();
                     Console.ReadKey();
                 }
+                catch (FormatException)
+                {
+                    Console.WriteLine("\nI found a square I cannot read. Are you sure 'encoded.bmp' was made by (E)ncode?");
+                }
                 catch
                 {
                     Console.WriteLine("\nI encountered a problem while trying to write the 'decoded.txt' file. Could you check the Read/Write permissions in this location?");
+                }
+                finally
+                {
+                    Evil2?.Dispose();
+                    Pic.Dispose();
                 }
 
             }
@@ -163,21 +173,25 @@ namespace _EnIDe_coder
                     i++;
 
                 }
-
-                CodePic.Save("encoded.bmp");
-
-
                 strmrd.Close();
                 strmrd.Dispose();
+
+                CodePic.Save("encoded.bmp");
+                CodePic.Dispose();
+
 
                 Console.WriteLine(" ");
                 Console.WriteLine(i.ToString() + " characters");
 
                 Console.ReadKey();
             }
-            catch
+            catch (FileNotFoundException)
             {
                 Console.WriteLine("\nText to encode not found. Are you sure you have an 'text.txt' text file in the location of the executable?");
+            }
+            catch
+            {
+                Console.WriteLine("\nI encountered a problem while trying to write the 'encoded.bmp' file. Could you check the Read/Write permissions in this location?");
             }
         }
         /// <summary>
