@@ -14,14 +14,14 @@ namespace _EnIDe_coder
             try
             {
                 Bitmap Pic = (Bitmap)Image.FromFile("encoded.bmp");
-                StreamWriter Evil2 = null;
+                StreamWriter decodedFile = null;
 
                 try
                 {
                     // Latin-1 writes each decoded code 0..255 back as the byte it came from, and the
                     // console gets those bytes as they are.
-                    Evil2 = new StreamWriter("decoded.txt", false, System.Text.Encoding.GetEncoding("iso-8859-1"));
-                    Console.OutputEncoding = Evil2.Encoding;
+                    decodedFile = new StreamWriter("decoded.txt", false, System.Text.Encoding.GetEncoding("iso-8859-1"));
+                    Console.OutputEncoding = decodedFile.Encoding;
 
                     string currentcolors = "";
                     string string2 = "";
@@ -53,7 +53,7 @@ namespace _EnIDe_coder
                             // 255 + 99 = 354, minus 256 gives 98 again.
                             int numtoASCII = (int.Parse(currentcolors) + prevnum) > 255 ? (int.Parse(currentcolors) + prevnum - 256) : (int.Parse(currentcolors) + prevnum);
                             char y = Convert.ToChar(numtoASCII);
-                            Evil2.Write(y);//put char after it's decoded from RBG
+                            decodedFile.Write(y);//put char after it's decoded from RBG
                             string2 += y.ToString();
                             // The next square is relative to this decoded character, as in Encode,
                             // so every later character depends on this one.
@@ -67,8 +67,8 @@ namespace _EnIDe_coder
                         }
                     }
 
-                    Evil2.Close();
-                    Evil2.Dispose();
+                    decodedFile.Close();
+                    decodedFile.Dispose();
                     Console.ReadKey();
                 }
                 catch (FormatException)
@@ -81,7 +81,7 @@ namespace _EnIDe_coder
                 }
                 finally
                 {
-                    Evil2?.Dispose();
+                    decodedFile?.Dispose();
                     Pic.Dispose();
                 }
 
