@@ -24,7 +24,6 @@ namespace _EnIDe_coder
                     Console.OutputEncoding = decodedFile.Encoding;
 
                     string currentcolors = "";
-                    string string2 = "";
                     // Each character is a 5x5 square laid out row by row, so the image is stepped
                     // in blocks of 5.
                     for (int i = 0; i * 5 < Pic.Height; i++)
@@ -54,7 +53,6 @@ namespace _EnIDe_coder
                             int numtoASCII = (int.Parse(currentcolors) + prevnum) > 255 ? (int.Parse(currentcolors) + prevnum - 256) : (int.Parse(currentcolors) + prevnum);
                             char y = Convert.ToChar(numtoASCII);
                             decodedFile.Write(y);//put char after it's decoded from RBG
-                            string2 += y.ToString();
                             // The next square is relative to this decoded character, as in Encode,
                             // so every later character depends on this one.
                             prevnum = numtoASCII;
