@@ -154,8 +154,8 @@ namespace _EnIDe_coder
                 int i = 0;
                 while (!strmrd.EndOfStream)
                 {
-                    ushort ascii = (ushort)strmrd.Read();
-                    num = transmogrify(Convert.ToInt32((char)ascii), prevnum);
+                    int ascii = strmrd.Read();
+                    num = transmogrify(ascii, prevnum);
                         // transmogrify returns 0..255, so three digits are always enough, one for
                         // each ring.
                         string threeDigitString = padToThree(num.ToString());//Only being done because this function only goes to three digits
@@ -166,7 +166,7 @@ namespace _EnIDe_coder
                         makeCodeSquare(ref CodePic, i * 5 % (15*n), 15*n - i*5%(15*n) < 5 ? ((i * 5 + (15*n -i*5)) / (15*n) * 5 - 1) : i * 5 / (15*n) * 5, outercircle, midcircle, innercircle);
                     // Keeps the raw character code, not the stored difference, so Decode can
                     // rebuild the same chain.
-                    prevnum = Convert.ToInt32((char)ascii);
+                    prevnum = ascii;
 
                     i++;
 
